@@ -95,7 +95,7 @@ namespace FlashCardMaker
             sfd.Title = "Please specify the pdf file to save the output";
             if (sfd.ShowDialog(this) != true) return;
             
-            Document document = new Document(PageSize.LETTER);
+            Document document = new Document(PageSize.Letter);
             PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(sfd.FileName, FileMode.Create));
             document.Open();
             // Margins set after Open apply from the next page on; the first page uses the
