@@ -276,10 +276,10 @@ namespace FlashCardMaker
             
             StreamWriter fs = new StreamWriter(new FileStream(sfd.FileName, FileMode.Create));
             DataTable dt = mData.Tables["T"];
-            // The header keeps a trailing comma after the last column name; data rows do not.
+            // Commas go only between the column names, so the header has as many fields as a row.
             foreach(DataColumn col in dt.Columns) {
+              if (col.Ordinal > 0) fs.Write(",");
               fs.Write(col.ColumnName);
-              fs.Write(",");
             }
             fs.WriteLine();
             foreach(DataRow row in dt.Rows) {
@@ -287,12 +287,12 @@ namespace FlashCardMaker
               foreach(DataColumn col in dt.Columns) {
                 iCounter++;
                 string strCell = row[col].ToString();
-                // Quotes are doubled first, so a value that then gets quoted on a comma keeps
-                // valid CSV escaping.
+                // Quotes are doubled first, so a value that then gets quoted keeps valid CSV
+                // escaping.
                 if (strCell.Contains("\"")) strCell = strCell.Replace("\"", "\"\"");
-                // Only commas cause quoting; a value with a quote but no comma is written with
-                // doubled quotes and no enclosing quotes.
-                if (strCell.Contains(",")) strCell = "\"" + strCell + "\"";
+                // A comma or a quote causes quoting; without the enclosing quotes a reader would
+                // keep the doubled quotes as they are.
+                if (strCell.Contains(",") || strCell.Contains("\"")) strCell = "\"" + strCell + "\"";
                 fs.Write(strCell);
                 if (iCounter < dt.Columns.Count) fs.Write(",");
               }
