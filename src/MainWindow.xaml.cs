@@ -96,62 +96,67 @@ namespace FlashCardMaker
             if (sfd.ShowDialog(this) != true) return;
             
             Document document = new Document(PageSize.Letter);
-            PdfWriter writer = PdfWriter.GetInstance(document, new FileStream(sfd.FileName, FileMode.Create));
-            document.Open();
-            // Margins set after Open apply from the next page on; the first page uses the
-            // document's default margins.
-            document.SetMargins(36, 36, 36, 36);
-            PdfContentByte cb = writer.DirectContent;
-            PdfGState gState = new PdfGState();
-            gState.AlphaIsShape = true;
-            cb.SetGState(gState);
-            // Read once per save, so every page of this PDF uses the same settings even if they
-            // change during the run.
-            DataRow oSettings = Persistence.Settings.Tables["T"].Rows[0];
+            // The using closes the file also when building the PDF fails, so it is not left locked;
+            // on success document.Close has already closed it.
+            using (FileStream oStream = new FileStream(sfd.FileName, FileMode.Create))
+            {
+              PdfWriter writer = PdfWriter.GetInstance(document, oStream);
+              document.Open();
+              // Margins set after Open apply from the next page on; the first page uses the
+              // document's default margins.
+              document.SetMargins(36, 36, 36, 36);
+              PdfContentByte cb = writer.DirectContent;
+              PdfGState gState = new PdfGState();
+              gState.AlphaIsShape = true;
+              cb.SetGState(gState);
+              // Read once per save, so every page of this PDF uses the same settings even if they
+              // change during the run.
+              DataRow oSettings = Persistence.Settings.Tables["T"].Rows[0];
 
-            PdfPTable datatable = new PdfPTable(2);
-            // Each column is half the page less the margin; on Letter (612 x 792 pt) that is 306 -
-            // 36 = 270 pt, so the table is 540 pt wide.
-            float[] widths = new float[] { document.PageSize.Width / 2 - MARGIN, document.PageSize.Width / 2 - MARGIN };
-            datatable.SetWidths(widths);
-            datatable.LockedWidth = true;
-            datatable.TotalWidth = widths[0] * 2;
-            datatable.WidthPercentage = 100;
+              PdfPTable datatable = new PdfPTable(2);
+              // Each column is half the page less the margin; on Letter (612 x 792 pt) that is 306 -
+              // 36 = 270 pt, so the table is 540 pt wide.
+              float[] widths = new float[] { document.PageSize.Width / 2 - MARGIN, document.PageSize.Width / 2 - MARGIN };
+              datatable.SetWidths(widths);
+              datatable.LockedWidth = true;
+              datatable.TotalWidth = widths[0] * 2;
+              datatable.WidthPercentage = 100;
 
-            int iCardsPerPage = (int)oSettings["CardsPerPage"];
+              int iCardsPerPage = (int)oSettings["CardsPerPage"];
 
-            // The page height less one inch of margins is split evenly, e.g. (792 - 72) / 4 = 180
-            // pt per card at four cards per page.
-            float fCardHeight = (document.PageSize.Height - INCH_TO_POINT) / iCardsPerPage;
-            float fCellWidth = document.PageSize.Width / 2 - MARGIN;
+              // The page height less one inch of margins is split evenly, e.g. (792 - 72) / 4 = 180
+              // pt per card at four cards per page.
+              float fCardHeight = (document.PageSize.Height - INCH_TO_POINT) / iCardsPerPage;
+              float fCellWidth = document.PageSize.Width / 2 - MARGIN;
 
-            int iCounter = 0;
-            foreach (DataRow r in mData.Tables["T"].Rows) {
-              // A new page starts at each multiple of CardsPerPage; the filled table is added
-              // before NewPage so its rows land on the page the guides were drawn on.
-              if (iCounter % iCardsPerPage == 0)
-              {
-                if (iCounter > 0)
+              int iCounter = 0;
+              foreach (DataRow r in mData.Tables["T"].Rows) {
+                // A new page starts at each multiple of CardsPerPage; the filled table is added
+                // before NewPage so its rows land on the page the guides were drawn on.
+                if (iCounter % iCardsPerPage == 0)
                 {
-                  document.Add(datatable);
-                  document.NewPage();
-                  datatable = new PdfPTable(2);
-                  datatable.SetWidths(widths);
-                  datatable.LockedWidth = true;
-                  datatable.TotalWidth = widths[0] * 2;
-                  datatable.WidthPercentage = 100;
+                  if (iCounter > 0)
+                  {
+                    document.Add(datatable);
+                    document.NewPage();
+                    datatable = new PdfPTable(2);
+                    datatable.SetWidths(widths);
+                    datatable.LockedWidth = true;
+                    datatable.TotalWidth = widths[0] * 2;
+                    datatable.WidthPercentage = 100;
+                  }
+                  // Guides are drawn on the direct content under the current page, before any of its
+                  // cells are added.
+                  DrawNewPage(document, cb, oSettings);
                 }
-                // Guides are drawn on the direct content under the current page, before any of its
-                // cells are added.
-                DrawNewPage(document, cb, oSettings);
+               datatable.AddCell(GetCell(r["Front"].ToString(), fCellWidth, fCardHeight));
+               datatable.AddCell(GetCell(r["Back"].ToString(), fCellWidth, fCardHeight));
+               iCounter++;
               }
-             datatable.AddCell(GetCell(r["Front"].ToString(), fCellWidth, fCardHeight));
-             datatable.AddCell(GetCell(r["Back"].ToString(), fCellWidth, fCardHeight));
-             iCounter++;
+              // Rows after the last page break stay in the table until this point.
+              document.Add(datatable); // must add the last batch
+              document.Close();
             }
-            // Rows after the last page break stay in the table until this point.
-            document.Add(datatable); // must add the last batch
-            document.Close();
             // Opens the finished file in the default PDF viewer; it runs only after Close has
             // flushed the file.
             Process.Start(sfd.FileName);
@@ -274,31 +279,34 @@ namespace FlashCardMaker
             sfd.Title = "Please specify the CSV file to save the output";
             if (sfd.ShowDialog(this) != true) return;
             
-            StreamWriter fs = new StreamWriter(new FileStream(sfd.FileName, FileMode.Create));
-            DataTable dt = mData.Tables["T"];
-            // Commas go only between the column names, so the header has as many fields as a row.
-            foreach(DataColumn col in dt.Columns) {
-              if (col.Ordinal > 0) fs.Write(",");
-              fs.Write(col.ColumnName);
-            }
-            fs.WriteLine();
-            foreach(DataRow row in dt.Rows) {
-              int iCounter = 0;
+            // The using closes the file also when a write fails, so it is not left open.
+            using (StreamWriter fs = new StreamWriter(new FileStream(sfd.FileName, FileMode.Create)))
+            {
+              DataTable dt = mData.Tables["T"];
+              // Commas go only between the column names, so the header has as many fields as a row.
               foreach(DataColumn col in dt.Columns) {
-                iCounter++;
-                string strCell = row[col].ToString();
-                // Quotes are doubled first, so a value that then gets quoted keeps valid CSV
-                // escaping.
-                if (strCell.Contains("\"")) strCell = strCell.Replace("\"", "\"\"");
-                // A comma or a quote causes quoting; without the enclosing quotes a reader would
-                // keep the doubled quotes as they are.
-                if (strCell.Contains(",") || strCell.Contains("\"")) strCell = "\"" + strCell + "\"";
-                fs.Write(strCell);
-                if (iCounter < dt.Columns.Count) fs.Write(",");
+                if (col.Ordinal > 0) fs.Write(",");
+                fs.Write(col.ColumnName);
               }
               fs.WriteLine();
+              foreach(DataRow row in dt.Rows) {
+                int iCounter = 0;
+                foreach(DataColumn col in dt.Columns) {
+                  iCounter++;
+                  string strCell = row[col].ToString();
+                  // Quotes are doubled first, so a value that then gets quoted keeps valid CSV
+                  // escaping.
+                  if (strCell.Contains("\"")) strCell = strCell.Replace("\"", "\"\"");
+                  // A comma or a quote causes quoting; without the enclosing quotes a reader would
+                  // keep the doubled quotes as they are.
+                  if (strCell.Contains(",") || strCell.Contains("\"")) strCell = "\"" + strCell + "\"";
+                  fs.Write(strCell);
+                  if (iCounter < dt.Columns.Count) fs.Write(",");
+                }
+                fs.WriteLine();
+              }
+              fs.Close();
             }
-            fs.Close();
           }
           catch (Exception ex)
           {
@@ -322,18 +330,21 @@ namespace FlashCardMaker
               // The text driver takes the folder as the database and each file in it as a table,
               // so only the directory goes in Dbq.
               string src = "Driver={Microsoft Text Driver (*.txt; *.csv)};Dbq=" + oFileInfo.DirectoryName + ";Extensions=asc,csv,tab,txt;Persist Security Info=False";
-              System.Data.Odbc.OdbcConnection cnn = new System.Data.Odbc.OdbcConnection(src.Trim()); 
+              // The using closes the connection also when the query or Fill throws.
+              using (System.Data.Odbc.OdbcConnection cnn = new System.Data.Odbc.OdbcConnection(src.Trim()))
+              {
               
-              //make the ODBC connection
-              cnn.Open();
-              //Select statement to retrieve records from the csv file
-              string query = "select * from [" + oFileInfo.Name.Replace("]", "]]") + "]";
-              //fill the DataSet with "csv" table
-              System.Data.Odbc.OdbcDataAdapter adapter = new System.Data.Odbc.OdbcDataAdapter(query, cnn);
-              // The first row is read as column names, and columns are taken by position, so the
-              // file needs at least two columns.
-              adapter.Fill(data, "csv");
-              cnn.Close(); //Close the connection         
+                //make the ODBC connection
+                cnn.Open();
+                //Select statement to retrieve records from the csv file
+                string query = "select * from [" + oFileInfo.Name.Replace("]", "]]") + "]";
+                //fill the DataSet with "csv" table
+                System.Data.Odbc.OdbcDataAdapter adapter = new System.Data.Odbc.OdbcDataAdapter(query, cnn);
+                // The first row is read as column names, and columns are taken by position, so the
+                // file needs at least two columns.
+                adapter.Fill(data, "csv");
+                cnn.Close(); //Close the connection         
+              }
             
               //Here the connection is closed. All the records are retrieved to Dataset data
 
