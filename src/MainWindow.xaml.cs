@@ -297,9 +297,9 @@ namespace FlashCardMaker
                   // Quotes are doubled first, so a value that then gets quoted keeps valid CSV
                   // escaping.
                   if (strCell.Contains("\"")) strCell = strCell.Replace("\"", "\"\"");
-                  // A comma or a quote causes quoting; without the enclosing quotes a reader would
-                  // keep the doubled quotes as they are.
-                  if (strCell.Contains(",") || strCell.Contains("\"")) strCell = "\"" + strCell + "\"";
+                  // A comma, a quote or a line break causes quoting; without the enclosing quotes a
+                  // reader would keep the doubled quotes or split the row at the break.
+                  if (strCell.Contains(",") || strCell.Contains("\"") || strCell.Contains("\n") || strCell.Contains("\r")) strCell = "\"" + strCell + "\"";
                   fs.Write(strCell);
                   if (iCounter < dt.Columns.Count) fs.Write(",");
                 }
@@ -351,6 +351,13 @@ namespace FlashCardMaker
 
               if(data.Tables.Count > 0){
                 DataTable t = mData.Tables["T"];
+                // A file with fewer than two columns is refused before the clear, so the current
+                // cards are kept.
+                if (data.Tables[0].Columns.Count < 2)
+                {
+                  ShowMessage("The file needs two columns, Front and Back.");
+                  return;
+                }
                 // Import replaces all current cards rather than appending.
                 t.Rows.Clear();
                 foreach(DataRow oRow in data.Tables[0].Rows) {
