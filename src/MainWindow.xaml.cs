@@ -104,7 +104,7 @@ namespace FlashCardMaker
               document.Open();
               // Margins set after Open apply from the next page on; the first page uses the
               // document's default margins.
-              document.SetMargins(36, 36, 36, 36);
+              document.SetMargins(MARGIN, MARGIN, MARGIN, MARGIN);
               PdfContentByte cb = writer.DirectContent;
               PdfGState gState = new PdfGState();
               gState.AlphaIsShape = true;
