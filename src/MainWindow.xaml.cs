@@ -197,11 +197,11 @@ namespace FlashCardMaker
                 {
                     cb.SetLineDash(1); // dashed line
                     cb.SetLineWidth(0.75f);
-                    // The value is a y coordinate: PDF y rises from the bottom, so line i sits i
-                    // card heights above the bottom margin.
-                    float x = MARGIN + i * fCardHeight;
-                    cb.MoveTo(INCH_TO_POINT * .4f, x);
-                    cb.LineTo(doc.PageSize.Width - MARGIN + PADDING, x);
+                    // PDF y rises from the bottom, so line i sits i card heights above the bottom
+                    // margin.
+                    float y = MARGIN + i * fCardHeight;
+                    cb.MoveTo(INCH_TO_POINT * .4f, y);
+                    cb.LineTo(doc.PageSize.Width - MARGIN + PADDING, y);
                     cb.Stroke();
                 }
             }
